@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class RegisterResponse
+{
+    public string status_code;
+    public string status_message;
+}
