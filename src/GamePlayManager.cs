@@ -34,7 +34,7 @@ public class GamePlayManager : MonoBehaviour {
     public GameObject[] allCheckObjs, allPopUps;
     bool check;
 
-    public ScoreSubmit scoreSubmit;
+    public ScoreSubmitter scoreSubmit;
 
     int tempCurrentBallIndex = -1;
 
@@ -631,6 +631,7 @@ public class GamePlayManager : MonoBehaviour {
 
             if (matchState.score >= jsonMatch.prizes[matchState.nextPrizeIndex].pointsRequired)
             {
+                PrizeSubmitter.instance.SubmitPrize(matchState.matchID, jsonMatch.prizes[matchState.nextPrizeIndex].prizeID);
                 matchState.nextPrizeIndex++;
             }
         }

@@ -6,7 +6,6 @@ using System;
 using Firebase.Database;
 using Firebase.Unity.Editor;
 using Newtonsoft.Json;
-using Assets.Scripts.Utils;
 using Assets.Scripts.MyCustomComponents;
 using Assets.Scripts.Models;
 
@@ -50,6 +49,7 @@ public class LiveDB : MonoBehaviour
         // Prizes are requested here so CreateAMatchJsonFor can attach them to matches. If they
         // arrive after a match is built, that match has no prizes until the next update.
         PopulatePrizeAndSpells();
+        PopulateScoringCriteria();
         StartLiveMatchesPopulation();
     }
 

@@ -184,6 +184,7 @@ public class Register : MonoBehaviour {
 
     private void LogText(string textToLog)
     {
+        logText.gameObject.SetActive(true);
         if(logText.text == string.Empty)
         {
             logText.text = string.Format("* {0}", textToLog);

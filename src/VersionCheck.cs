@@ -106,6 +106,7 @@ public class VersionCheck : MonoBehaviour {
         versionUpdateDialog.SetActive(false);
         internetDialog.SetActive(false);
         userLogin.SendLoginRequest();
+        StartCoroutine(SceneSwitcher());
     }
 
     IEnumerator SceneSwitcher()
