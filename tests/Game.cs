@@ -54,7 +54,7 @@ public sealed class Game : IDisposable
 
     public string Do(params string[] commands)
     {
-        foreach (string command in commands) Screen = Player.Execute(command);
+        foreach (string command in commands) { Screen = Player.Execute(command); System.IO.File.AppendAllText("/tmp/dump.txt", "> " + command + "\n" + Screen); }
         return Screen;
     }
 
