@@ -25,6 +25,7 @@ public sealed class Game : IDisposable
     public Game(Action<JObject> edit = null, bool web = true, bool start = true)
     {
         Engine.Reset();
+        typeof(Constants).TypeInitializer.Invoke(null, null); // a new process starts from the starting values
         Directory.CreateDirectory(Dir);
         File.WriteAllText(Path.Combine(Dir, "device-id"), Device);
         var probe = new TcpListener(IPAddress.Loopback, 0);
@@ -54,7 +55,7 @@ public sealed class Game : IDisposable
 
     public string Do(params string[] commands)
     {
-        foreach (string command in commands) { Screen = Player.Execute(command); System.IO.File.AppendAllText("/tmp/dump.txt", "> " + command + "\n" + Screen); }
+        foreach (string command in commands) Screen = Player.Execute(command);
         return Screen;
     }
 

@@ -12,7 +12,6 @@ public class MatchTests
     public void MatchListKeepsTheDateWindowMergesTheLiveFeedSortsAndUpdates()
     {
         DateTime now = DateTime.UtcNow;
-        Constants.scoreCriteriaW = 0;
         using var game = new Game(db =>
         {
             var old = (JObject)db["MatchSchedule"]["m1"].DeepClone();
