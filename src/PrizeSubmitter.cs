@@ -51,7 +51,7 @@ public class PrizeSubmitter : MonoBehaviour
             { "Name", PlayerPrefs.GetString("userName") },
             { "Phone", PlayerPrefs.GetString("userPhone") },
             { "CNIC", PlayerPrefs.GetString("CNIC") },
-            { "Email", PlayerPrefs.GetString("userEmail") },
+            { "Email", PlayerPrefs.GetString("username") },
             { "Password", string.Empty },
         }, "https://us-central1-YOUR_PROJECT_ID.cloudfunctions.net/webApi/v1/luckyDraw");
         

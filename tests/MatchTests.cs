@@ -120,7 +120,7 @@ public class MatchTests
         Assert.Contains("Entered successfully in Lucky Draw for Cricket Bat", game.Do("wait 1"));
         game.Do("wait 3");
         var entry = game.Web.Entries.Single();
-        Assert.Equal(("/webApi/v1/luckyDraw", "m2", "p1", Game.Device), (entry["path"], entry["matchID"], entry["prizeID"], entry["userID"]));
+        Assert.Equal(("/webApi/v1/luckyDraw", "m2", "p1", Game.Device, "fan@example.com"), (entry["path"], entry["matchID"], entry["prizeID"], entry["userID"], entry["Email"]));
 
         Assert.Contains("Entered successfully in Lucky Draw for Final Trip", game.Do("click Close", "click OnBackButtonPress", "click SubmitPrize"));
         game.Do("wait 3");

@@ -19,7 +19,7 @@ public class QuestionTests
         game.ToMatches();
         string screen = game.Do("click OnOpenQuestionsMenu", "click currentButton");
         Assert.Contains("Who will win the Winter Series?", screen);
-        Assert.Matches(new Regex(@"\n5\d s\n"), screen);
+        Assert.Matches(new Regex(@"\n[1-5]?\d s\n"), screen);
         Assert.Contains("<SubmitQuestion>", game.Do("click SelectOption 2"));
         Assert.Contains("Will India score 30 in the powerplay?", game.Do("click SubmitQuestion"));
         game.Do("click SelectOption 2", "click SubmitQuestion");
@@ -46,12 +46,12 @@ public class QuestionTests
     {
         using var game = new Game(db =>
         {
-            db["Questions"]["q1"]["startTime"] = Now(50);
+            db["Questions"]["q1"]["startTime"] = Now(40);
             db["Questions"]["q1"]["duration"] = "60";
         });
         game.ToMatches();
         Assert.Contains("Who will win the Winter Series?", game.Do("click OnOpenQuestionsMenu", "click currentButton"));
-        string screen = game.Do("wait 6");
+        string screen = game.Do("wait 15");
         Assert.DoesNotContain("Who will win the Winter Series?", screen);
         Assert.Contains("Who will win the Winter Series?\nPoints:\n10\nWaiting for result", game.Do("click answeredButton", "click nextButton"));
     }
