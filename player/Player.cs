@@ -24,7 +24,8 @@ public static class Player
         {
             if (line.Trim().Length == 0) continue;
             Console.WriteLine("> " + line);
-            Console.WriteLine(Execute(line));
+            try { Console.WriteLine(Execute(line)); }
+            catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException) { Console.WriteLine(Execute("help")); }
         }
         return 0;
     }
