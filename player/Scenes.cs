@@ -125,7 +125,7 @@ public static class Scenes
         register.closeButton = Btn(register.gameObject, "closeButton", register.ReturnToLogin);
         register.logText = Label(register.gameObject, "logText");
         register.errorPanel = Obj("errorPanel", register.gameObject, false);
-        Close(register.errorPanel);
+        Btn(register.errorPanel, "Close", () => register.errorPanel.SetActive(false), () => register.logText.gameObject.SetActive(false));
 
         forgot.login = login;
         forgot.loading = loading;

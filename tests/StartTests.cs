@@ -88,7 +88,7 @@ public class StartTests
         using var game = new Game();
         string screen = game.Do("click registerButton", "click registerButton");
         Assert.Contains("* Enter name\n* Enter valid email address\n* Enter password min 4 characters\n* Please certify as HCP\n* Enter code", screen);
-        Assert.Contains("<Close>", screen);
+        Assert.DoesNotContain("* Enter name", game.Do("click Close"));
         Assert.Empty(game.Web.Accounts);
     }
 
