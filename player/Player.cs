@@ -111,7 +111,8 @@ public static class Player
             if (line.Length > 0) screen.AppendLine(line);
             return;
         }
-        if (Shows(o).Length > 0) screen.AppendLine(Shows(o));
+        string own = Shows(o);
+        if (own.Length > 0) screen.AppendLine(own);
         foreach (Transform child in o.transform) if (child.gameObject.activeSelf) Draw(child.gameObject, screen);
     }
 
