@@ -637,11 +637,15 @@ public class GamePlayManager : MonoBehaviour {
         }
         else
         {
-            // Past the last prize the footer keeps showing the final one. With no prizes this
-            // index is -1 and the lookup throws.
-            matchState.nextPrizeIndex = jsonMatch.prizes.Count - 1;
-            scoreFooter.UpdateScores(matchState.score, jsonMatch.prizes[matchState.nextPrizeIndex].pointsRequired, jsonMatch.prizes[matchState.nextPrizeIndex].prizeName);
-            scoreFooter.UpdatePrize(jsonMatch.prizes[matchState.nextPrizeIndex].imageURL);
+            // Past the last prize the footer keeps showing the final one; with no prizes it hides.
+            int lastPrizeIndex = jsonMatch.prizes.Count - 1;
+            if (lastPrizeIndex < 0)
+            {
+                scoreFooter.gameObject.SetActive(false);
+                return;
+            }
+            scoreFooter.UpdateScores(matchState.score, jsonMatch.prizes[lastPrizeIndex].pointsRequired, jsonMatch.prizes[lastPrizeIndex].prizeName);
+            scoreFooter.UpdatePrize(jsonMatch.prizes[lastPrizeIndex].imageURL);
             scoreFooter.gameObject.SetActive(true);
         }
     }

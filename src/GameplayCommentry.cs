@@ -54,7 +54,7 @@ public class GameplayCommentry : MonoBehaviour {
         for (int i = 0; i < ballcomments.Length; i++)
         {
             ballcomments[i].text = string.Empty;
-            ballcomments[i].text = string.Empty;
+            ballOutcomes[i].text = string.Empty;
             ballcomments[i].text = string.Empty;
         }
 
@@ -62,7 +62,7 @@ public class GameplayCommentry : MonoBehaviour {
         // showing balls 8, 9 and 10.
         startIndex = Mathf.Max(startIndex,endIndex-3);
         // A window larger than three cannot occur after the clamp; a negative one matches no case
-        // and leaves the texts as they were.
+        // and leaves the texts blank, as cleared above.
         switch(endIndex - startIndex)
         {
             case 0:

@@ -69,9 +69,9 @@ public class MatchTests
     }
 
     [Fact]
-    public void APredictionIsStoredSurvivesARestartAndScoresWhenTheBallArrives()
+    public void APredictionIsStoredSurvivesARestartAndScoresWhenTheBallArrivesInAMatchWithNoPrizes()
     {
-        using var game = new Game();
+        using var game = new Game(db => { ((JObject)db["Prize"]).Remove("p1"); ((JObject)db["Prize"]).Remove("p2"); });
         game.ToMatches();
         Assert.Contains("<4> 4 | (your pick)", game.Do("click SelectMatch 1", "click Close", "click 4"));
         var row = DS.DataServiceHandler.instance.ballEntriesInDB.Single();
@@ -84,7 +84,7 @@ public class MatchTests
         game.Ball(3, 5, "4");
         string screen = game.Do("wait 1");
         Assert.Contains("** Sound rightGuess", screen);
-        Assert.Contains("| 5/10 | Win Cricket Bat", screen);
+        Assert.DoesNotContain("Win ", screen);
         Assert.Equal(5, game.Score("m2"));
         Assert.Equal(5, game.Web.Scores[Game.Device]["m2"]);
     }
@@ -109,7 +109,7 @@ public class MatchTests
     [Fact]
     public void ReachingAPrizeEntersTheLuckyDrawAndTheTournamentButtonEntersItsPrize()
     {
-        using var game = new Game(start: false);
+        using var game = new Game(db => ((JObject)db["Prize"]).Remove("p2"), start: false);
         game.Web.Scores[Game.Device] = new ConcurrentDictionary<string, int> { ["m2"] = 8 };
         Player.Start();
         game.ToMatches();
@@ -121,6 +121,11 @@ public class MatchTests
         game.Do("wait 3");
         var entry = game.Web.Entries.Single();
         Assert.Equal(("/webApi/v1/luckyDraw", "m2", "p1", Game.Device, "fan@example.com"), (entry["path"], entry["matchID"], entry["prizeID"], entry["userID"], entry["Email"]));
+        game.Ball(3, 6, "0");
+        Assert.Contains("| 13/10 | Win Cricket Bat", game.Do("click Close", "wait 1"));
+        game.Ball(4, 1, "0");
+        Assert.DoesNotContain("Entered successfully", game.Do("wait 3"));
+        Assert.Single(game.Web.Entries);
 
         Assert.Contains("Entered successfully in Lucky Draw for Final Trip", game.Do("click Close", "click OnBackButtonPress", "click SubmitPrize"));
         game.Do("wait 3");

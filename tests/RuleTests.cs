@@ -71,6 +71,8 @@ public class RuleTests
         Assert.Contains("South Africa Won the Match by | 7 Wickets", Open("m5"));
         Assert.Contains("Match\nAbandoned", Open("m6"));
         Assert.Contains("No Result", Open("m7"));
+        Assert.Contains("0 | 6 | 4", Open("m2"));
+        Assert.DoesNotContain("0 | 6 | 4", Open("m6"));
     }
 
     static void AddCompleted(JObject db, string id, Action<JToken> edit)
