@@ -18,10 +18,16 @@ public class WebServer : IDisposable
 
     readonly ConcurrentDictionary<string, bool> knownIds = new();
     readonly HttpListener listener = new();
+    // GAME_WEB_STATE: the JSON file that keeps all of the above across runs; unset, memory only.
+    readonly string stateFile = Environment.GetEnvironmentVariable("GAME_WEB_STATE");
+
+    record State(Dictionary<string, Dictionary<string, string>> Accounts, List<string> KnownIds,
+        Dictionary<string, Dictionary<string, int>> Scores, List<Dictionary<string, string>> Entries);
 
     public static WebServer Start(string baseUrl)
     {
         var server = new WebServer();
+        server.Load();
         server.listener.Prefixes.Add(baseUrl.EndsWith("/") ? baseUrl : baseUrl + "/");
         server.listener.Start();
         new Thread(server.Listen) { IsBackground = true }.Start();
@@ -29,6 +35,29 @@ public class WebServer : IDisposable
     }
 
     public void Dispose() => listener.Close();
+
+    void Load()
+    {
+        if (string.IsNullOrEmpty(stateFile) || !File.Exists(stateFile)) return;
+        var state = JsonSerializer.Deserialize<State>(File.ReadAllText(stateFile));
+        foreach (var account in state.Accounts) Accounts[account.Key] = account.Value;
+        foreach (string id in state.KnownIds) knownIds[id] = true;
+        foreach (var scores in state.Scores) Scores[scores.Key] = new ConcurrentDictionary<string, int>(scores.Value);
+        foreach (var entry in state.Entries) Entries.Enqueue(entry);
+    }
+
+    // Written whole after each change, through a new file so a reader never sees half of it.
+    void Save()
+    {
+        if (string.IsNullOrEmpty(stateFile)) return;
+        lock (stateFile)
+        {
+            var state = new State(new(Accounts), knownIds.Keys.ToList(),
+                Scores.ToDictionary(s => s.Key, s => new Dictionary<string, int>(s.Value)), Entries.ToList());
+            File.WriteAllText(stateFile + ".new", JsonSerializer.Serialize(state));
+            File.Move(stateFile + ".new", stateFile, true);
+        }
+    }
 
     void Listen()
     {
@@ -69,7 +98,10 @@ public class WebServer : IDisposable
             if (email == "")
                 Reply(response, 400, new { status_code = "400", status_message = "Email required" });
             else if (Accounts.TryAdd(email, fields))
+            {
+                Save();
                 Reply(response, 200, new { status_code = "200", status_message = "Account created" });
+            }
             else
                 Reply(response, 200, new { status_code = "409", status_message = "Email already registered" });
         }
@@ -100,6 +132,7 @@ public class WebServer : IDisposable
                 return;
             }
             int flag = knownIds.TryAdd(id, true) ? 1 : 0;
+            if (flag == 1) Save();
             int total = Scores.TryGetValue(id, out var scores) ? scores.Values.Sum() : 0;
             string message = flag == 1 ? "User registered" : "User logged in";
             Reply(response, 200, new { statusCode = 200, TotalScore = total, flag, Message = message });
@@ -128,6 +161,7 @@ public class WebServer : IDisposable
             else
             {
                 Scores.GetOrAdd(id, _ => new ConcurrentDictionary<string, int>())[matchId] = score;
+                Save();
                 Reply(response, 200, new { statusCode = 200, Message = "Score submitted" });
             }
         }
@@ -141,6 +175,7 @@ public class WebServer : IDisposable
             var entry = ReadForm(request);
             entry["path"] = path;
             Entries.Enqueue(entry);
+            Save();
             Reply(response, 200, new { Message = "Entry received", statusCode = 200 });
         }
         else if (request.HttpMethod == "GET" && path.EndsWith(".png", StringComparison.Ordinal))
