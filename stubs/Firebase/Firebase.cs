@@ -28,6 +28,16 @@ namespace Firebase.Unity.Editor
     }
 }
 
+namespace Firebase.Extensions
+{
+    public static class MainThreadTasks
+    {
+        /// <summary>Runs the continuation on the engine stand-in's main loop, in a later frame.</summary>
+        public static Task ContinueWithOnMainThread<T>(this Task<T> task, Action<Task<T>> continuation) =>
+            task.ContinueWith(continuation, Engine.MainLoop);
+    }
+}
+
 namespace Firebase.Database
 {
     public class FirebaseDatabase
