@@ -70,7 +70,7 @@ public class ForgotPassword : MonoBehaviour
         // Waits one frame so the loading panel is drawn before the request is sent.
         yield return null;
 
-        UnityWebRequest request = new UnityWebRequest("https://app-backend.example/api/v1/Changepassword", "POST");
+        using UnityWebRequest request = new UnityWebRequest("https://app-backend.example/api/v1/Changepassword", "POST");
         byte[] bodyRaw = new System.Text.UTF8Encoding().GetBytes(jsonString);
         request.uploadHandler = new UploadHandlerRaw(bodyRaw);
         request.downloadHandler = new DownloadHandlerBuffer();
@@ -80,9 +80,11 @@ public class ForgotPassword : MonoBehaviour
         Debug.Log("Response: " + request.downloadHandler.text);
         Debug.Log("ResponseCode: " + request.responseCode);
         fpResponse = new FPResponse();
-        fpResponse = JsonUtility.FromJson<FPResponse>(request.downloadHandler.text);
-        // Code 0 means no HTTP response arrived, so it is checked before the body's own status.
-        if (request.responseCode == 0)
+        try { fpResponse = JsonUtility.FromJson<FPResponse>(request.downloadHandler.text) ?? fpResponse; }
+        catch (ArgumentException) { }
+        // Code 0 means no HTTP response arrived, and a body with no status (such as an empty error
+        // page) is no answer either, so both are checked before the body's own status.
+        if (request.responseCode == 0 || fpResponse.status_code == null)
         {
             LogText(ConstantStrings.networkProblem);
         }

@@ -50,7 +50,7 @@ public class UserLogin : MonoBehaviour
         };
 
 
-        UnityWebRequest www = GetWWWResponseNonBlocking(post);
+        using UnityWebRequest www = GetWWWResponseNonBlocking(post);
         www.timeout = 10;
         yield return www.SendWebRequest();
 

@@ -106,7 +106,7 @@ public class Login : MonoBehaviour {
                 {
                     
                     loading.SetActive(true);
-                    UnityEngine.Networking.UnityWebRequest request = new UnityEngine.Networking.UnityWebRequest("https://auth-service.example/api/v1/login", "POST");
+                    using UnityEngine.Networking.UnityWebRequest request = new UnityEngine.Networking.UnityWebRequest("https://auth-service.example/api/v1/login", "POST");
 
                     byte[] bodyRaw = new System.Text.UTF8Encoding().GetBytes(jsonString);
                     request.uploadHandler = (UnityEngine.Networking.UploadHandler)new UnityEngine.Networking.UploadHandlerRaw(bodyRaw);
@@ -119,9 +119,11 @@ public class Login : MonoBehaviour {
                     Debug.Log("ResponseCode: " + request.responseCode);
 
                     loginResponse = new LoginResponse();
-                    loginResponse = JsonUtility.FromJson<LoginResponse>(request.downloadHandler.text);
+                    try { loginResponse = JsonUtility.FromJson<LoginResponse>(request.downloadHandler.text) ?? loginResponse; }
+                    catch (System.ArgumentException) { }
 
-                    if (request.responseCode == 0)
+                    // A body with no status, such as an empty error page, counts as no answer.
+                    if (request.responseCode == 0 || loginResponse.status_code == null)
                     {
                         LogText("network problem");
                     }
@@ -136,12 +138,16 @@ public class Login : MonoBehaviour {
                     else
                     {
                         Debug.Log("LogIn failed");
+                        PlayerPrefs.DeleteKey("username");
+                        PlayerPrefs.DeleteKey("password");
                         logText.gameObject.SetActive(true);
                         logText.text = "* " + loginResponse.status_message;
                         LogText(loginResponse.status_message);
                     }
                     ClearFields();
                     loading.SetActive(false);
+                    autoLogin.SetActive(false);
+                    loginForm.SetActive(true);
                 }
                 else
                 {

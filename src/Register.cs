@@ -125,7 +125,7 @@ public class Register : MonoBehaviour {
 
         yield return null;
 
-        UnityEngine.Networking.UnityWebRequest request = new UnityEngine.Networking.UnityWebRequest("https://auth-service.example/api/v1/signup", "POST");
+        using UnityEngine.Networking.UnityWebRequest request = new UnityEngine.Networking.UnityWebRequest("https://auth-service.example/api/v1/signup", "POST");
 
         byte[] bodyRaw = new System.Text.UTF8Encoding().GetBytes(jsonString);
         request.uploadHandler = (UnityEngine.Networking.UploadHandler)new UnityEngine.Networking.UploadHandlerRaw(bodyRaw);
@@ -139,9 +139,11 @@ public class Register : MonoBehaviour {
         Debug.Log("ResponseCode: " + request.responseCode);
 
         registerResponse = new RegisterResponse();
-        registerResponse = JsonUtility.FromJson<RegisterResponse>(request.downloadHandler.text);
+        try { registerResponse = JsonUtility.FromJson<RegisterResponse>(request.downloadHandler.text) ?? registerResponse; }
+        catch (System.ArgumentException) { }
 
-        if (request.responseCode == 0)
+        // A body with no status, such as an empty error page, counts as no answer.
+        if (request.responseCode == 0 || registerResponse.status_code == null)
         {
             LogText("network problem");
         }

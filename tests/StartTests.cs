@@ -71,6 +71,11 @@ public class StartTests
         Assert.Contains("* Enter password min 4 characters", game.Do("type emailField fan@example.com", "type pwdField abc", "click loginButton"));
         Assert.Contains("* Invalid email or password", game.Do("type emailField fan@example.com", "type pwdField wrong", "click loginButton"));
         Assert.False(PlayerPrefs.HasKey("username"));
+        System.Environment.SetEnvironmentVariable("GAME_WEB_BASE", game.Url + "gone"); // answers 404 with no body
+        string screen = game.Do("type emailField fan@example.com", "type pwdField pass1", "click loginButton");
+        Assert.Contains("* network problem", screen);
+        Assert.Contains("<loginButton>", screen);
+        Assert.DoesNotContain("Please wait", screen);
     }
 
     [Fact]
@@ -80,6 +85,11 @@ public class StartTests
         Assert.Contains("Matches", game.ToMatches());
         Assert.Equal("fan@example.com", PlayerPrefs.GetString("username"));
         Assert.Contains("Matches", game.Restart());
+
+        game.Web.Accounts["fan@example.com"]["Password"] = "changed";
+        Assert.Contains("* Invalid email or password", game.Restart());
+        Assert.Contains("<loginButton>", game.Screen);
+        Assert.False(PlayerPrefs.HasKey("password"));
     }
 
     [Fact]
@@ -101,6 +111,10 @@ public class StartTests
         Assert.Contains("Registration successful (green)", game.Do(signUp));
         Assert.Equal("secret", game.Web.Accounts["asha@example.com"]["Password"]);
         Assert.Contains("* Email already registered", game.Do(signUp));
+        System.Environment.SetEnvironmentVariable("GAME_WEB_BASE", game.Url + "gone");
+        string screen = game.Do("click registerButton");
+        Assert.Contains("* network problem", screen);
+        Assert.Contains("<registerButton>", screen);
     }
 
     [Fact]
@@ -112,6 +126,10 @@ public class StartTests
         Assert.Contains("* Email not registered", game.Do("type emailField nobody@example.com", "click requestButton"));
         Assert.Contains("<requestButton>", game.Do("key Escape", "click forgotPasswordButton"));
         Assert.Contains("<loginButton>", game.Do("key Escape"));
-        Assert.Contains("Check your email", game.Do("click forgotPasswordButton", "type emailField fan@example.com", "click requestButton"));
+        System.Environment.SetEnvironmentVariable("GAME_WEB_BASE", game.Url + "gone");
+        Assert.Contains("* network problem", game.Do("click forgotPasswordButton", "type emailField fan@example.com", "click requestButton"));
+        Assert.Contains("<requestButton>", game.Screen);
+        System.Environment.SetEnvironmentVariable("GAME_WEB_BASE", game.Url);
+        Assert.Contains("Check your email", game.Do("type emailField fan@example.com", "click requestButton"));
     }
 }

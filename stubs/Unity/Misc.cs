@@ -78,7 +78,7 @@ namespace UnityEngine
             ? JsonConvert.DeserializeObject<Store>(System.IO.File.ReadAllText(File)) : new Store();
 
         public static bool HasKey(string key) => Prefs.ints.ContainsKey(key) || Prefs.strings.ContainsKey(key);
-        public static int GetInt(string key) => Prefs.ints.TryGetValue(key, out int v) ? v : 0;
+        public static int GetInt(string key, int defaultValue = 0) => Prefs.ints.TryGetValue(key, out int v) ? v : defaultValue;
         public static string GetString(string key) => Prefs.strings.TryGetValue(key, out string v) ? v : string.Empty;
 
         public static void SetInt(string key, int value)
@@ -93,13 +93,25 @@ namespace UnityEngine
             Save();
         }
 
+        public static void DeleteKey(string key)
+        {
+            Prefs.ints.Remove(key);
+            Prefs.strings.Remove(key);
+            Save();
+        }
+
         public static void Save() => System.IO.File.WriteAllText(File, JsonConvert.SerializeObject(Prefs));
     }
 
     public static class JsonUtility
     {
         public static string ToJson(object obj) => JsonConvert.SerializeObject(obj);
-        public static T FromJson<T>(string json) => string.IsNullOrEmpty(json) ? default : JsonConvert.DeserializeObject<T>(json);
+        /// <summary>Text that is not JSON throws ArgumentException, as in Unity.</summary>
+        public static T FromJson<T>(string json)
+        {
+            try { return string.IsNullOrEmpty(json) ? default : JsonConvert.DeserializeObject<T>(json); }
+            catch (JsonException e) { throw new ArgumentException("JSON parse error: " + e.Message, e); }
+        }
     }
 
     public enum KeyCode { Escape }
