@@ -116,6 +116,7 @@ public class GamePlayManager : MonoBehaviour {
 
         LiveJson liveJson = LiveDB.instance.liveJson;
         matchState.matchID = matchID;
+        tempCurrentBallIndex = PlayerPrefs.GetInt("CountedBall" + matchID, -1);
 
         #region Score Submitter
         ScoreSubmitter.instance.localSaveScore = ScoreSubmitter.instance.GetScore(matchState.matchID);
@@ -135,8 +136,6 @@ public class GamePlayManager : MonoBehaviour {
             }
         }
 
-        // Execution continues after this; if no match was found, jsonMatch still holds the
-        // previous one, or is null on first use.
         matchState.bettingBallDifference = 3;
 
         //when match is null
@@ -144,6 +143,7 @@ public class GamePlayManager : MonoBehaviour {
         {
             Debug.LogError("No match found! moving back");
             OnBackButtonPress();
+            return;
         }
 
         UpdateHeader();
@@ -192,8 +192,8 @@ public class GamePlayManager : MonoBehaviour {
         matchState.lastOver = jsonMatch.lastOver;
         matchState.lastBall = jsonMatch.lastBall;
 
-        // The recorded position is used next to add points for balls whose outcome is already
-        // known.
+        // The recorded position is used next: balls after it whose outcome is already known add
+        // points.
         matchState.recordedInning = matchState.lastInnings;
         matchState.recordedOver = matchState.lastOver;
         matchState.recordedBall = matchState.lastBall;
@@ -205,7 +205,7 @@ public class GamePlayManager : MonoBehaviour {
         {
             if (ball.innings == matchState.recordedInning)
             {
-                if (ball.overNo >= matchState.recordedOver || ball.ballNo > matchState.recordedBall)
+                if (ball.overNo > matchState.recordedOver || (ball.overNo == matchState.recordedOver && ball.ballNo > matchState.recordedBall))
                 {
                     // Counts only single-character selections and outcomes.
                     if (ball.userSelection != null && ball.outcome != null && ball.userSelection.Length == 1 && ball.outcome.Length == 1)
@@ -334,6 +334,7 @@ public class GamePlayManager : MonoBehaviour {
         if (!foundMatch)
         {
             OnBackButtonPress();
+            return;
         }
 
         UpdateHeader();
@@ -436,7 +437,8 @@ public class GamePlayManager : MonoBehaviour {
                     if (i == 0)
                     {
                         // Sound and score submission run once per new ball, tracked by
-                        // tempCurrentBallIndex, so refreshes of the same ball do not count twice.
+                        // tempCurrentBallIndex (kept per match across runs), so refreshes of the
+                        // same ball and reopening the match do not count twice.
                         if (tempCurrentBallIndex != index)
                         {
                             // An exact match plays the success sound, a wrong guess another, and
@@ -455,6 +457,7 @@ public class GamePlayManager : MonoBehaviour {
                             }
 
                             tempCurrentBallIndex = index;
+                            PlayerPrefs.SetInt("CountedBall" + matchState.matchID, index);
                             Debug.Log("****** In HandleRowsAndColumns() 1:" + matchState.matchID + ": " + matchState.score + "_" + matchState.lastBall + "_" + matchState.lastOver + "_" + matchState.lastInnings);
                             // Adds this ball's points to the stored score.
                             ScoreSubmitter.instance.SubmitScore(matchState.matchID, ScoreSubmitter.instance.GetScore(matchState.matchID) + Constants.CalculatePoints(matchState.allBalls[index].userSelection,matchState.allBalls[index].outcome));

@@ -43,7 +43,7 @@ public class PrizeSubmitter : MonoBehaviour
         yield return new WaitForSeconds(3f);
         Debug.Log("GT> -- SUBMIT PRIZE -- " + matchID + " - " + prizeID);
         // Profile fields come from PlayerPrefs; an unset key sends an empty string.
-        var www = GetWWWResponseNonBlocking(new NameValueCollection()
+        using var www = GetWWWResponseNonBlocking(new NameValueCollection()
         {
             { "matchID", matchID },
             { "prizeID", prizeID },
@@ -76,7 +76,7 @@ public class PrizeSubmitter : MonoBehaviour
     {
         yield return new WaitForSeconds(3f);
         Debug.Log("GT> -- SUBMIT TOURNAMENT -- " + prizeID);
-        var www = GetWWWResponseNonBlocking(new NameValueCollection()
+        using var www = GetWWWResponseNonBlocking(new NameValueCollection()
         {
             { "prizeID", prizeID },
             { "userID", Constants.GetUniqueID() },

@@ -87,6 +87,9 @@ public class MatchTests
         Assert.DoesNotContain("Win ", screen);
         Assert.Equal(5, game.Score("m2"));
         Assert.Equal(5, game.Web.Scores[Game.Device]["m2"]);
+        game.Restart();
+        game.Do("wait 3", "click SelectMatch 1");
+        Assert.Equal(5, game.Score("m2"));
     }
 
     [Fact]
@@ -113,6 +116,8 @@ public class MatchTests
         game.Web.Scores[Game.Device] = new ConcurrentDictionary<string, int> { ["m2"] = 8 };
         Player.Start();
         game.ToMatches();
+        // A pick on an earlier over's sixth ball, already played, adds nothing when the match opens.
+        DS.DataServiceHandler.instance.UpdateBallEntry(new BallDetail { matchID = "m2", innings = 1, overNo = 2, ballNo = 6, userSelection = "1" });
         game.Do("click SelectMatch 1", "click Close", "click 4");
         game.Ball(3, 4, "1");
         game.Do("wait 1");
