@@ -3,8 +3,10 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using UnityEngine;
 using System;
+using System.Globalization;
 using Firebase.Database;
 using Firebase.Unity.Editor;
+using Firebase.Extensions;
 using Newtonsoft.Json;
 using Assets.Scripts.MyCustomComponents;
 using Assets.Scripts.Models;
@@ -53,10 +55,17 @@ public class LiveDB : MonoBehaviour
         StartLiveMatchesPopulation();
     }
 
+    void OnDestroy()
+    {
+        FirebaseDatabase.DefaultInstance.GetReference("Versions").ValueChanged -= HandleVersionChange;
+        FirebaseDatabase.DefaultInstance.GetReference("Prize").ValueChanged -= HandlePrizeChange;
+        FirebaseDatabase.DefaultInstance.GetReference("roanuz-cricket").ValueChanged -= HandleRoanuzChange;
+    }
+
     private void StartLiveMatchesPopulation()
     {
         FirebaseDatabase.DefaultInstance
-            .GetReference("roanuz-cricket").GetValueAsync().ContinueWith(task =>
+            .GetReference("roanuz-cricket").GetValueAsync().ContinueWithOnMainThread(task =>
             {
                 if (task.IsFaulted)
                 {
@@ -75,7 +84,7 @@ public class LiveDB : MonoBehaviour
     void PopulateScoringCriteria()
     {
         FirebaseDatabase.DefaultInstance
-          .GetReference("ScoreCriteria").GetValueAsync().ContinueWith(task =>
+          .GetReference("ScoreCriteria").GetValueAsync().ContinueWithOnMainThread(task =>
           {
               if (task.IsFaulted)
               {
@@ -134,7 +143,7 @@ public class LiveDB : MonoBehaviour
     void PopulatePrizeAndSpells()
     {
         FirebaseDatabase.DefaultInstance
-            .GetReference("Prize").GetValueAsync().ContinueWith(task =>
+            .GetReference("Prize").GetValueAsync().ContinueWithOnMainThread(task =>
             {
                 if (task.IsFaulted)
                 {
@@ -192,9 +201,13 @@ public class LiveDB : MonoBehaviour
     {
         bool matchAdded = false;
         FirebaseDatabase.DefaultInstance
-            .GetReference("MatchSchedule").GetValueAsync().ContinueWith(task =>
+            .GetReference("MatchSchedule").GetValueAsync().ContinueWithOnMainThread(task =>
             {
-                if (task.IsCompleted)
+                if (task.IsFaulted)
+                {
+                    SceneManager.LoadScene("VersionCheck");
+                }
+                else if (task.IsCompleted)
                 {
                     DataSnapshot recentMatchesSnapshot = task.Result;
                     int currentDay = DateTime.UtcNow.Day, currentMonth = DateTime.UtcNow.Month;
@@ -223,9 +236,11 @@ public class LiveDB : MonoBehaviour
                         matchAdded = false;
                         // A match is kept if it starts on or after the window start within the
                         // same or a later month, or in any later month. A day before the window
-                        // start in a later month is still kept by the second test.
-                        if ((JsonConvert.DeserializeObject<int>(matchSnapshot.Child("start_date/day").GetRawJsonValue()) >= currentDay && JsonConvert.DeserializeObject<int>(matchSnapshot.Child("start_date/month").GetRawJsonValue()) >= currentMonth)
-                            || JsonConvert.DeserializeObject<int>(matchSnapshot.Child("start_date/month").GetRawJsonValue()) > currentMonth)
+                        // start in a later month is still kept by the second test. Months of
+                        // another year are counted on from the current year's.
+                        int yearMonths = 12 * (DateTime.Parse(JsonConvert.DeserializeObject<string>(matchSnapshot.Child("start_date/iso").GetRawJsonValue()), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal).Year - DateTime.UtcNow.Year);
+                        if ((JsonConvert.DeserializeObject<int>(matchSnapshot.Child("start_date/day").GetRawJsonValue()) >= currentDay && JsonConvert.DeserializeObject<int>(matchSnapshot.Child("start_date/month").GetRawJsonValue()) + yearMonths >= currentMonth)
+                            || JsonConvert.DeserializeObject<int>(matchSnapshot.Child("start_date/month").GetRawJsonValue()) + yearMonths > currentMonth)
                         {
                             MatchJson match = new MatchJson();
                             match.commentary = new List<Commentary>();
@@ -237,7 +252,7 @@ public class LiveDB : MonoBehaviour
                             match.groundName = JsonConvert.DeserializeObject<string>(matchSnapshot.Child("venue").GetRawJsonValue());
                             match.date = Constants.FormatDate(JsonConvert.DeserializeObject<string>(matchSnapshot.Child("start_date/iso").GetRawJsonValue()));
                             match.day = JsonConvert.DeserializeObject<int>(matchSnapshot.Child("start_date/day").GetRawJsonValue());
-                            match.month = JsonConvert.DeserializeObject<int>(matchSnapshot.Child("start_date/month").GetRawJsonValue());
+                            match.month = JsonConvert.DeserializeObject<int>(matchSnapshot.Child("start_date/month").GetRawJsonValue()) + yearMonths;
                             match.status = JsonConvert.DeserializeObject<string>(matchSnapshot.Child("status").GetRawJsonValue());
                             // Schedule entries default to 50 overs. The live feed's match_overs
                             // replaces this once HandleRoanuzSnapshot rebuilds the match.
@@ -302,9 +317,9 @@ public class LiveDB : MonoBehaviour
                 }
             }
         }
-        // Orders by month*31 + day. For example, 5 March gives 98 and 28 February gives 90. Year
-        // is ignored, so a January match sorts before a December one. Ties return 1 both ways, so
-        // their order is not fixed.
+        // Orders by month*31 + day. For example, 5 March gives 98 and 28 February gives 90. The
+        // month is counted on from the current year's, so a January match of next year sorts
+        // after a December one. Ties return 1 both ways, so their order is not fixed.
         liveJson.matches.Sort((x,y) => { return x.month*31 + x.day < y.month*31 + y.day ? -1 : 1; });
         SendUpdate();
     }
@@ -590,7 +605,7 @@ public class LiveDB : MonoBehaviour
     {
         Debug.Log("HandleVersionCheck");
         FirebaseDatabase.DefaultInstance
-          .GetReference("Versions").GetValueAsync().ContinueWith(task =>
+          .GetReference("Versions").GetValueAsync().ContinueWithOnMainThread(task =>
           {
               if (task.IsFaulted) {
                     SceneManager.LoadScene("VersionCheck");
@@ -625,7 +640,7 @@ public class LiveDB : MonoBehaviour
     {
         // The database version and Application.version are compared as floats. For example, "1.10"
         // parses as 1.1, which is lower than 1.2. A version with two dots fails float.Parse.
-        if (JsonConvert.DeserializeObject<float>(versionSnapShot.Child("Android/currentVersion").GetRawJsonValue()) > float.Parse(Application.version))
+        if (JsonConvert.DeserializeObject<float>(versionSnapShot.Child("Android/currentVersion").GetRawJsonValue()) > float.Parse(Application.version, CultureInfo.InvariantCulture))
         {
             SceneManager.LoadScene("VersionCheck");
         }

@@ -9,6 +9,7 @@ using UnityEngine.SceneManagement;
 using Firebase.Database;
 using Firebase.Unity.Editor;
 using Firebase;
+using Firebase.Extensions;
 
 public class VersionCheck : MonoBehaviour {
     
@@ -59,7 +60,7 @@ public class VersionCheck : MonoBehaviour {
         DatabaseReference reference = FirebaseDatabase.DefaultInstance.GetReference("Versions");
 
         // Do an asynchronous read of the entire database subtree
-        reference.GetValueAsync().ContinueWith(task => {
+        reference.GetValueAsync().ContinueWithOnMainThread(task => {
             if (task.IsFaulted)
             {
                 internetDialog.SetActive(true);
