@@ -13,8 +13,8 @@ public class ImageURL : MonoBehaviour {
 	private string currImageURL;
     Sprite spriteImage;
     /// <summary>
-    /// True when no download is running. It is set false to start one and true once the sprite is
-    /// applied.
+    /// True when no download is running. It is set false to start one and true once a download of
+    /// the current URL has ended.
     /// </summary>
     private bool isActive;
 
@@ -23,6 +23,15 @@ public class ImageURL : MonoBehaviour {
         myImage = GetComponent<Image>();
         currImageURL = string.Empty;
         isActive = true;
+    }
+
+    void OnEnable()
+    {
+        // A download stopped by deactivating the object starts again.
+        if (!isActive)
+        {
+            StartCoroutine("DownloadTextureAndApply");
+        }
     }
 
     void Start()
@@ -79,19 +88,27 @@ public class ImageURL : MonoBehaviour {
 
     IEnumerator DownloadTextureAndApply()
     {
-        // Repeats until a download completes. The result is used without checking the request's
-        // status.
+        // Repeats until a download of the current URL ends; a failed one leaves the image as it was.
         while (!isActive)
         {
-            using (UnityWebRequest www = UnityWebRequestTexture.GetTexture(currImageURL))
+            string url = currImageURL;
+            using (UnityWebRequest www = UnityWebRequestTexture.GetTexture(url))
             {
                 yield return www.SendWebRequest();
                 Texture2D texture = ((DownloadHandlerTexture)www.downloadHandler).texture;
-                // Pivot at the bottom-left corner, with point filtering.
-                spriteImage = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0, 0));
-                spriteImage.texture.filterMode = FilterMode.Point;
-                myImage.sprite = spriteImage;
-                isActive = true;
+                if (texture != null)
+                {
+                    if (spriteImage)
+                    {
+                        Destroy(spriteImage.texture);
+                        Destroy(spriteImage);
+                    }
+                    // Pivot at the bottom-left corner, with point filtering.
+                    spriteImage = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0, 0));
+                    spriteImage.texture.filterMode = FilterMode.Point;
+                    myImage.sprite = spriteImage;
+                }
+                isActive = url == currImageURL;
             }
             yield return new WaitForSeconds(1f);
             // Once a download has completed, the loading indicator is hidden and the image is made

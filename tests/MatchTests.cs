@@ -107,6 +107,19 @@ public class MatchTests
     }
 
     [Fact]
+    public void AfterAPrizeImageFailsTheNextPrizesImageShows()
+    {
+        using var game = new Game(db => db["Prize"]["p1"]["imageURL"] = "https://cdn.example/prizes/bat", start: false);
+        game.Web.Scores[Game.Device] = new ConcurrentDictionary<string, int> { ["m2"] = 8 };
+        Player.Start();
+        game.ToMatches();
+        game.Do("click SelectMatch 1", "click Close", "click 4");
+        game.Ball(3, 5, "4");
+        string screen = game.Do("wait 1", "click Close", "click OnOpenQuestionsMenu", "click SelectOption 1", "click SubmitQuestion", "click answeredButton");
+        Assert.Contains("(image 120x80) | 18/40 | Win Signed Shirt", screen);
+    }
+
+    [Fact]
     public void ReachingAPrizeEntersTheLuckyDrawAndTheTournamentButtonEntersItsPrize()
     {
         using var game = new Game(db => ((JObject)db["Prize"]).Remove("p2"), start: false);
