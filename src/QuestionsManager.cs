@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Firebase.Database;
+using Firebase.Extensions;
 using Newtonsoft.Json;
 
 using UnityEngine.UI;
@@ -85,7 +86,7 @@ public class QuestionsManager : MonoBehaviour
     {
         FirebaseDatabase.GetInstance(Constants.firebaseURL)
            .GetReference("Questions").GetValueAsync()
-           .ContinueWith(task =>
+           .ContinueWithOnMainThread(task =>
            {
                if (task.IsFaulted)
                {
@@ -135,7 +136,6 @@ public class QuestionsManager : MonoBehaviour
         PopulateQuestions();
         CheckAnsweredQuestions();
         CheckPostedQuestions();
-        PostQuestion();
         if (!isMatchSpecificQuestion)
         {
             for (int i = 0; i < answeredQuestions.Count; i++)
@@ -151,6 +151,7 @@ public class QuestionsManager : MonoBehaviour
                 PostAnsweredQuestion(i);
             }
         }
+        PostQuestion();
         isInitialized = true;
     }
 
@@ -163,7 +164,6 @@ public class QuestionsManager : MonoBehaviour
         PopulateQuestions();
         CheckAnsweredQuestions();
         CheckPostedQuestions();
-        PostQuestion();
         if (!isMatchSpecificQuestion)
         {
             for (int i = 0; i < answeredQuestions.Count; i++)
@@ -178,6 +178,7 @@ public class QuestionsManager : MonoBehaviour
                 PostAnsweredQuestion(i);
             }
         }
+        PostQuestion();
         if (currentMatchID != null)
         {
             GetQuestionFromMatchID(currentMatchID);
@@ -820,7 +821,7 @@ public class QuestionsManager : MonoBehaviour
         {
             if (answeredQuestions.Count > 0)
             {
-                if (currentAnsweredQuestion > 1)
+                if (currentAnsweredQuestion > 0)
                 {
                     gameplayQuestionsHandler.prevButton.SetActive(true);
                 }
@@ -852,12 +853,12 @@ public class QuestionsManager : MonoBehaviour
         {
             if (answeredQuestionsOfaMatch.Count > 0)
             {
-                if (currentAnsweredQuestion > 1)
+                if (currentAnsweredQuestion > 0)
                 {
                     gameplayQuestionsHandler.prevButton.SetActive(true);
                 }
 
-                if (currentAnsweredQuestion < answeredQuestionsOfaMatch.Count - 2)
+                if (currentAnsweredQuestion < answeredQuestionsOfaMatch.Count - 1)
                 {
                     gameplayQuestionsHandler.nextButton.SetActive(true);
                 }

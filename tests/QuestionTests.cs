@@ -17,7 +17,7 @@ public class QuestionTests
             db["Questions"]["q1"]["duration"] = "60";
         });
         game.ToMatches();
-        string screen = game.Do("click OnOpenQuestionsMenu", "click currentButton");
+        string screen = game.Do("click OnOpenQuestionsMenu");
         Assert.Contains("Who will win the Winter Series?", screen);
         Assert.Matches(new Regex(@"\n[1-5]?\d s\n"), screen);
         Assert.Contains("<SubmitQuestion>", game.Do("click SelectOption 2"));
@@ -34,7 +34,7 @@ public class QuestionTests
         Assert.Contains("Which side won the last series?", game.Do("click prevButton"));
 
         game.Save(db => db["Questions"]["q1"]["Answer"] = "b");
-        game.Do("wait 1");
+        Assert.Contains("Who will top-score for India?", game.Do("wait 1"));
         Assert.Equal(10, game.Score("general"));
         game.Save(db => db["Questions"]["q1"]["Score"] = "10");
         Assert.Contains("Who will win the Winter Series?\nPoints:\n10\nCorrect", game.Do("wait 1", "click answeredButton"));
