@@ -75,6 +75,12 @@ public class QuestionsManager : MonoBehaviour
 
         GetQuestionsFromLiveDB();
     }
+
+    void OnDestroy()
+    {
+        FirebaseDatabase.GetInstance(Constants.firebaseURL)
+           .GetReference("Questions").ValueChanged -= HandleQuestionsValueChanged;
+    }
     #endregion
 
     #region Custom Methods
