@@ -56,9 +56,14 @@ public static class Constants
     /// <summary>
     /// The schedule's ISO start time as shown to the player, e.g. "31 Dec 2026, 14:00 GMT".
     /// </summary>
+    public static DateTime ParseDate(string iso)
+    {
+        return DateTime.Parse(iso, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
+    }
+
     public static string FormatDate(string iso)
     {
-        return DateTime.Parse(iso, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal).ToString("dd MMM yyyy, HH:mm 'GMT'", CultureInfo.InvariantCulture);
+        return ParseDate(iso).ToString("dd MMM yyyy, HH:mm 'GMT'", CultureInfo.InvariantCulture);
     }
 
     public static string GetUniqueID()

@@ -238,7 +238,7 @@ public class LiveDB : MonoBehaviour
                         // same or a later month, or in any later month. A day before the window
                         // start in a later month is still kept by the second test. Months of
                         // another year are counted on from the current year's.
-                        int yearMonths = 12 * (DateTime.Parse(JsonConvert.DeserializeObject<string>(matchSnapshot.Child("start_date/iso").GetRawJsonValue()), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal).Year - DateTime.UtcNow.Year);
+                        int yearMonths = 12 * (Constants.ParseDate(JsonConvert.DeserializeObject<string>(matchSnapshot.Child("start_date/iso").GetRawJsonValue())).Year - DateTime.UtcNow.Year);
                         if ((JsonConvert.DeserializeObject<int>(matchSnapshot.Child("start_date/day").GetRawJsonValue()) >= currentDay && JsonConvert.DeserializeObject<int>(matchSnapshot.Child("start_date/month").GetRawJsonValue()) + yearMonths >= currentMonth)
                             || JsonConvert.DeserializeObject<int>(matchSnapshot.Child("start_date/month").GetRawJsonValue()) + yearMonths > currentMonth)
                         {
