@@ -7,18 +7,23 @@ using UnityEngine;
 namespace DS
 {
     /// <summary>
-    /// One ball's prediction: f2 the match id, f3 the innings, f5 "over.ball" with the over
-    /// counted from 0, f6 the outcome, f7 the player's selection.
+    /// One ball's prediction, overBall being "over.ball" with the over counted from 0. The columns
+    /// keep the names the table was made with.
     /// </summary>
     public class BallEntryDB
     {
-        [SQLite.PrimaryKey, SQLite.AutoIncrement]
-        public int f1 { get; set; }
-        public string f2 { get; set; }
-        public int f3 { get; set; }
-        public string f5 { get; set; }
-        public string f6 { get; set; }
-        public string f7 { get; set; }
+        [SQLite.PrimaryKey, SQLite.AutoIncrement, SQLite.Column("f1")]
+        public int id { get; set; }
+        [SQLite.Column("f2")]
+        public string matchID { get; set; }
+        [SQLite.Column("f3")]
+        public int innings { get; set; }
+        [SQLite.Column("f5")]
+        public string overBall { get; set; }
+        [SQLite.Column("f6")]
+        public string outcome { get; set; }
+        [SQLite.Column("f7")]
+        public string userSelection { get; set; }
     }
 
     /// <summary>
@@ -51,15 +56,15 @@ namespace DS
         public void UpdateBallEntry(BallDetail ball)
         {
             string overBall = (ball.overNo - 1) + "." + ball.ballNo;
-            BallEntryDB row = connection.Table<BallEntryDB>().FirstOrDefault(r => r.f2 == ball.matchID && r.f3 == ball.innings && r.f5 == overBall);
+            BallEntryDB row = connection.Table<BallEntryDB>().FirstOrDefault(r => r.matchID == ball.matchID && r.innings == ball.innings && r.overBall == overBall);
             if (row == null)
             {
-                connection.Insert(new BallEntryDB { f2 = ball.matchID, f3 = ball.innings, f5 = overBall, f6 = ball.outcome, f7 = ball.userSelection });
+                connection.Insert(new BallEntryDB { matchID = ball.matchID, innings = ball.innings, overBall = overBall, outcome = ball.outcome, userSelection = ball.userSelection });
             }
             else
             {
-                row.f6 = ball.outcome;
-                row.f7 = ball.userSelection;
+                row.outcome = ball.outcome;
+                row.userSelection = ball.userSelection;
                 connection.Update(row);
             }
         }
@@ -70,7 +75,7 @@ namespace DS
         public void RemoveInvalidEntries()
         {
             HashSet<string> listed = new HashSet<string>(LiveDB.instance.liveJson.matches.Select(m => m.matchID));
-            foreach (BallEntryDB row in ballEntriesInDB.Where(r => !listed.Contains(r.f2)))
+            foreach (BallEntryDB row in ballEntriesInDB.Where(r => !listed.Contains(r.matchID)))
             {
                 connection.Delete(row);
             }

@@ -176,7 +176,7 @@ public class GamePlayManager : MonoBehaviour {
             Debug.Log("Restoring ball row from DB");
             // Only saved rows for this match are restored; their outcomes may be overwritten by
             // commentary next.
-            if (rec.f2 == matchState.matchID)
+            if (rec.matchID == matchState.matchID)
             {
                 this.SaveToMatchState(rec);
             }
@@ -283,23 +283,23 @@ public class GamePlayManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// f5 holds "over.ball" with a zero-based over, hence the +1: "4.2" becomes over 5, ball 2. A
+    /// overBall holds "over.ball" with a zero-based over, hence the +1: "4.2" becomes over 5, ball 2. A
     /// value without a dot throws.
     /// </summary>
     void SaveToMatchState(DS.BallEntryDB ballEntryDB)
     {
-        string[] overBall = ballEntryDB.f5.Split(new string[]{"."},StringSplitOptions.None);
+        string[] overBall = ballEntryDB.overBall.Split(new string[]{"."},StringSplitOptions.None);
         int overNo = int.Parse(overBall[0])+1;
         int ballNo = int.Parse(overBall[1]);
-        int innings = ballEntryDB.f3;
+        int innings = ballEntryDB.innings;
         int index = GetBallIndex(innings,overNo,ballNo);
         matchState.allBalls[index].innings = innings;
         matchState.allBalls[index].ballNo = ballNo;
         matchState.allBalls[index].matchID = matchState.matchID;
         matchState.allBalls[index].overNo = overNo;
-        matchState.allBalls[index].userSelection = ballEntryDB.f7;
-        matchState.allBalls[index].outcome = ballEntryDB.f6;
-        matchState.allBalls[index].pointsEarned = Constants.CalculatePoints(ballEntryDB.f7, ballEntryDB.f6);
+        matchState.allBalls[index].userSelection = ballEntryDB.userSelection;
+        matchState.allBalls[index].outcome = ballEntryDB.outcome;
+        matchState.allBalls[index].pointsEarned = Constants.CalculatePoints(ballEntryDB.userSelection, ballEntryDB.outcome);
         matchState.allBalls[index].commentry = string.Empty;
     }
 

@@ -75,7 +75,7 @@ public class MatchTests
         game.ToMatches();
         Assert.Contains("<4> 4 | (your pick)", game.Do("click SelectMatch 1", "click Close", "click 4"));
         var row = DS.DataServiceHandler.instance.ballEntriesInDB.Single();
-        Assert.Equal(("m2", 1, "2.5", "4"), (row.f2, row.f3, row.f5, row.f7));
+        Assert.Equal(("m2", 1, "2.5", "4"), (row.matchID, row.innings, row.overBall, row.userSelection));
 
         game.Restart();
         Assert.Contains("<4> 4 | (your pick)", game.Do("wait 3", "click SelectMatch 1"));

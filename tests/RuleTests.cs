@@ -126,6 +126,6 @@ public class RuleTests
         game.Restart();
         game.Do("wait 3");
         var row = DS.DataServiceHandler.instance.ballEntriesInDB.Single();
-        Assert.Equal(("m2", "3.2", "W", "W"), (row.f2, row.f5, row.f6, row.f7));
+        Assert.Equal(("m2", "3.2", "W", "W"), (row.matchID, row.overBall, row.outcome, row.userSelection));
     }
 }
