@@ -70,7 +70,7 @@ public class ForgotPassword : MonoBehaviour
         // Waits one frame so the loading panel is drawn before the request is sent.
         yield return null;
 
-        using UnityWebRequest request = new UnityWebRequest("https://app-backend.example/api/v1/Changepassword", "POST");
+        using UnityWebRequest request = new UnityWebRequest(ConstantStrings.APIreqPassword, "POST");
         byte[] bodyRaw = new System.Text.UTF8Encoding().GetBytes(jsonString);
         request.uploadHandler = new UploadHandlerRaw(bodyRaw);
         request.downloadHandler = new DownloadHandlerBuffer();

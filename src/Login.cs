@@ -109,8 +109,8 @@ public class Login : MonoBehaviour {
                     using UnityEngine.Networking.UnityWebRequest request = new UnityEngine.Networking.UnityWebRequest("https://auth-service.example/api/v1/login", "POST");
 
                     byte[] bodyRaw = new System.Text.UTF8Encoding().GetBytes(jsonString);
-                    request.uploadHandler = (UnityEngine.Networking.UploadHandler)new UnityEngine.Networking.UploadHandlerRaw(bodyRaw);
-                    request.downloadHandler = (UnityEngine.Networking.DownloadHandler)new UnityEngine.Networking.DownloadHandlerBuffer();
+                    request.uploadHandler = new UnityEngine.Networking.UploadHandlerRaw(bodyRaw);
+                    request.downloadHandler = new UnityEngine.Networking.DownloadHandlerBuffer();
 
                     request.SetRequestHeader("Content-Type", "application/json");
 
@@ -125,7 +125,7 @@ public class Login : MonoBehaviour {
                     // A body with no status, such as an empty error page, counts as no answer.
                     if (request.responseCode == 0 || loginResponse.status_code == null)
                     {
-                        LogText("network problem");
+                        LogText(ConstantStrings.networkProblem);
                     }
                     else if (loginResponse.status_code == "200")
                     {
@@ -140,8 +140,6 @@ public class Login : MonoBehaviour {
                         Debug.Log("LogIn failed");
                         PlayerPrefs.DeleteKey("username");
                         PlayerPrefs.DeleteKey("password");
-                        logText.gameObject.SetActive(true);
-                        logText.text = "* " + loginResponse.status_message;
                         LogText(loginResponse.status_message);
                     }
                     ClearFields();
@@ -151,18 +149,18 @@ public class Login : MonoBehaviour {
                 }
                 else
                 {
-                    LogText("Enter password min 4 characters");
+                    LogText(ConstantStrings.invalidPwd);
                     ClearFields();
                 }
             }
             else
             {
-                LogText("Enter valid email address");
+                LogText(ConstantStrings.invalidEmail);
             }
         }
         else
         {
-            LogText("Enter valid email address");
+            LogText(ConstantStrings.invalidEmail);
         }
 
         SetButtonState(true);

@@ -64,37 +64,37 @@ public class Register : MonoBehaviour {
 
         if (nameField.text.Length < 1)
         {
-            LogText("Enter name");
+            LogText(ConstantStrings.invalidName);
         }
         string[] splitEmail = new string[0];
         if (emailField.text.Length < 1)
         {
-            LogText("Enter valid email address");
+            LogText(ConstantStrings.invalidEmail);
         }
         else
         {
             splitEmail = emailField.text.Split(new string[] { "@" }, System.StringSplitOptions.None);
             if (splitEmail.Length != 2)
             {
-                LogText("Enter valid email address");                
+                LogText(ConstantStrings.invalidEmail);                
             }
             else if (splitEmail.Length == 2 && (splitEmail[0].Length < 1 || splitEmail[1].Length < 1))
             {                
-                LogText("Enter valid email address");
+                LogText(ConstantStrings.invalidEmail);
             }
         }
         if (pwdField.text.Length < 4)
         {
-            LogText("Enter password min 4 characters");
+            LogText(ConstantStrings.invalidPwd);
         }
         if (!certifyToggle.isOn)
         {
-            LogText("Please certify as HCP");
+            LogText(ConstantStrings.certifyHCP);
             
         }
         if (codeField.text.Length < 1)
         {
-            LogText("Enter code");
+            LogText(ConstantStrings.invalidCode);
         }
 
         if (isAnyError)
@@ -128,8 +128,8 @@ public class Register : MonoBehaviour {
         using UnityEngine.Networking.UnityWebRequest request = new UnityEngine.Networking.UnityWebRequest("https://auth-service.example/api/v1/signup", "POST");
 
         byte[] bodyRaw = new System.Text.UTF8Encoding().GetBytes(jsonString);
-        request.uploadHandler = (UnityEngine.Networking.UploadHandler)new UnityEngine.Networking.UploadHandlerRaw(bodyRaw);
-        request.downloadHandler = (UnityEngine.Networking.DownloadHandler)new UnityEngine.Networking.DownloadHandlerBuffer();
+        request.uploadHandler = new UnityEngine.Networking.UploadHandlerRaw(bodyRaw);
+        request.downloadHandler = new UnityEngine.Networking.DownloadHandlerBuffer();
 
         request.SetRequestHeader("Content-Type", "application/json");
 
@@ -145,7 +145,7 @@ public class Register : MonoBehaviour {
         // A body with no status, such as an empty error page, counts as no answer.
         if (request.responseCode == 0 || registerResponse.status_code == null)
         {
-            LogText("network problem");
+            LogText(ConstantStrings.networkProblem);
         }
         else if (registerResponse.status_code == "200")
         {
