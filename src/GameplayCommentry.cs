@@ -55,7 +55,6 @@ public class GameplayCommentry : MonoBehaviour {
         {
             ballcomments[i].text = string.Empty;
             ballOutcomes[i].text = string.Empty;
-            ballcomments[i].text = string.Empty;
         }
 
         // Clamps the window to at most three balls, e.g. start 0 and end 10 becomes start 7,

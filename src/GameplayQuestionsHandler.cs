@@ -35,7 +35,7 @@ public class GameplayQuestionsHandler : MonoBehaviour
 
     public void PostQuestion(string tempQuestionText)
     {
-        questionText.text = tempQuestionText.ToString();
+        questionText.text = tempQuestionText;
     }
 
     public void PostPoints(int points)

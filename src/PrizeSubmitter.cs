@@ -102,7 +102,6 @@ public class PrizeSubmitter : MonoBehaviour
     /// </summary>
     public static WWW GetWWWResponseNonBlocking(NameValueCollection nvc, string url)
     {
-        WWW www;
         WWWForm form = new WWWForm();
         foreach (string key in nvc)
         {
@@ -112,7 +111,6 @@ public class PrizeSubmitter : MonoBehaviour
             }
         }
 
-        www = new WWW(url, form);
-        return www;
+        return new WWW(url, form);
     }
 }

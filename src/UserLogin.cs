@@ -64,16 +64,9 @@ public class UserLogin : MonoBehaviour
 
             LogInResponse response = JsonConvert.DeserializeObject<LogInResponse>(www.downloadHandler.text);
 
-            LogInResponse data = new LogInResponse();
-            data.Message = response.Message;
-            data.statusCode = response.statusCode;
-            data.flag = response.flag;
-            data.TotalScore = response.TotalScore;
-            
+            PlayerPrefs.SetInt("userFlag", response.flag);
 
-            PlayerPrefs.SetInt("userFlag", data.flag);
-
-            Debug.Log("GT> Login response: " + data.Message + ", " + data.statusCode + ", " + data.flag + ", " + data.TotalScore);
+            Debug.Log("GT> Login response: " + response.Message + ", " + response.statusCode + ", " + response.flag + ", " + response.TotalScore);
             SendScoreRequest();
 
         }
@@ -92,8 +85,7 @@ public class UserLogin : MonoBehaviour
             }
         }
 
-        UnityWebRequest www = UnityWebRequest.Post(url, form);
-        return www;
+        return UnityWebRequest.Post(url, form);
     }
     #endregion
 }
@@ -101,8 +93,6 @@ public class UserLogin : MonoBehaviour
 [Serializable]
 public class LogInResponse
 {
-    public LogInResponse() { }
-
     public int statusCode { get; set; }
     public int TotalScore { get; set; }
     public int flag { get; set; }
