@@ -200,7 +200,7 @@ public class GamePlayManager : MonoBehaviour {
 
         //Sorting the prizes
         jsonMatch.prizes.Sort((Prize x, Prize y) => { return x.pointsRequired.CompareTo(y.pointsRequired); });
-        matchState.score = ScoreSubmitter.instance.GetScore(matchState.matchID); ;
+        matchState.score = ScoreSubmitter.instance.GetScore(matchState.matchID);
         foreach (BallDetail ball in matchState.allBalls)
         {
             if (ball.innings == matchState.recordedInning)
@@ -362,7 +362,7 @@ public class GamePlayManager : MonoBehaviour {
     void UpdateHeader()
     {
         gamePlayHeader.UpdateTeamName(jsonMatch.teams[0].name, jsonMatch.teams[1].name);
-        gamePlayHeader.UpdateTeamURL(LiveDB.instance.GetFlag(jsonMatch.teams[0].teamID), LiveDB.instance.GetFlag(jsonMatch.teams[1].teamID));
+        gamePlayHeader.UpdateTeamFlags(LiveDB.instance.GetFlag(jsonMatch.teams[0].teamID), LiveDB.instance.GetFlag(jsonMatch.teams[1].teamID));
         gamePlayHeader.dateTimeText.text = jsonMatch.date;
 
 
@@ -371,7 +371,7 @@ public class GamePlayManager : MonoBehaviour {
         {
             // The second team is shown only once the first has 10 wickets or has reached the last
             // over. Overs is "over.ball", and only the over part is compared.
-            if (int.Parse(jsonMatch.teams[0].wickets) >= 10 || int.Parse(jsonMatch.teams[0].overs.Split(new string[]{"."},StringSplitOptions.None)[0]) + 1 >= jsonMatch.totalOvers)
+            if (int.Parse(jsonMatch.teams[0].wickets) >= Constants.maxWickets || int.Parse(jsonMatch.teams[0].overs.Split(new string[]{"."},StringSplitOptions.None)[0]) + 1 >= jsonMatch.totalOvers)
             {
                 gamePlayHeader.UpdateTeamDetail(jsonMatch.teams[0].runs + "/" + jsonMatch.teams[0].wickets, jsonMatch.teams[0].overs + string.Empty,
                     jsonMatch.teams[1].runs + "/" + jsonMatch.teams[1].wickets, jsonMatch.teams[1].overs + string.Empty);

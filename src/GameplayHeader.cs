@@ -21,13 +21,10 @@ public class GameplayHeader : MonoBehaviour {
 		team2Text.text = team2Name;
 	}
 
-    /// <summary>
-    /// Takes sprites already loaded, not URLs, despite the name.
-    /// </summary>
-    public void UpdateTeamURL(Sprite team1URL, Sprite team2URL)
+    public void UpdateTeamFlags(Sprite team1Flag, Sprite team2Flag)
     {
-        team1Image.UpdateImageByURL(team1URL);
-        team2Image.UpdateImageByURL(team2URL);
+        team1Image.UpdateImageBySprite(team1Flag);
+        team2Image.UpdateImageBySprite(team2Flag);
     }
 
     /// <summary>

@@ -38,7 +38,7 @@ public class ImageURL : MonoBehaviour {
     {
     }
 
-    public void UpdateImageByURL(Sprite newSprite)
+    public void UpdateImageBySprite(Sprite newSprite)
     {
 
         if (myImage)

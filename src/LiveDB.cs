@@ -291,16 +291,16 @@ public class LiveDB : MonoBehaviour
 
     void HandleRoanuzSnapshot()
     {
-        foreach (DataSnapshot matchSnapshot_1 in roanuzSnapshot.Child("recent-matches").Children)
+        foreach (DataSnapshot matchSnapshot in roanuzSnapshot.Child("recent-matches").Children)
         {
             MatchJson arrayMatch;
             // Walks backwards because a matched entry is removed and appended to the end. A
             // forward walk would skip or revisit entries.
             for (int i = liveJson.matches.Count - 1; i >= 0; i--)
             {
-                if (matchSnapshot_1.Key == liveJson.matches[i].matchID)
+                if (matchSnapshot.Key == liveJson.matches[i].matchID)
                 {
-                    arrayMatch = CreateAMatchJsonFor(matchSnapshot_1);
+                    arrayMatch = CreateAMatchJsonFor(matchSnapshot);
                     // Only replaces the entry when the rebuilt match keeps the same id. Otherwise
                     // the schedule entry stays as it is.
                     if (arrayMatch != null && arrayMatch.matchID == liveJson.matches[i].matchID)
@@ -552,13 +552,13 @@ public class LiveDB : MonoBehaviour
                     matchResults.wonByRuns = false;
                     if (winningTeam == "a")
                     {
-                        // A win by wickets is counted as 10 minus the winner's first-innings
+                        // A win by wickets is counted as maxWickets minus the winner's first-innings
                         // wickets. For example, 3 wickets lost gives 7.
-                        matchResults.resultCount = 10 - JsonConvert.DeserializeObject<int>(matchSnapshot.Child("innings/a_1/wickets").GetRawJsonValue());
+                        matchResults.resultCount = Constants.maxWickets - JsonConvert.DeserializeObject<int>(matchSnapshot.Child("innings/a_1/wickets").GetRawJsonValue());
                     }
                     else
                     {
-                        matchResults.resultCount = 10 - JsonConvert.DeserializeObject<int>(matchSnapshot.Child("innings/b_1/wickets").GetRawJsonValue());
+                        matchResults.resultCount = Constants.maxWickets - JsonConvert.DeserializeObject<int>(matchSnapshot.Child("innings/b_1/wickets").GetRawJsonValue());
                     }
                 }
             }

@@ -22,8 +22,8 @@ public class MatchCard : MonoBehaviour
     /// </summary>
     public void UpdateMatch(MatchJson match)
     {
-        flag1.UpdateImageByURL(LiveDB.instance.GetFlag(match.teams[0].teamID));
-        flag2.UpdateImageByURL(LiveDB.instance.GetFlag(match.teams[1].teamID));
+        flag1.UpdateImageBySprite(LiveDB.instance.GetFlag(match.teams[0].teamID));
+        flag2.UpdateImageBySprite(LiveDB.instance.GetFlag(match.teams[1].teamID));
         name1.text = match.teams[0].name;
         name2.text = match.teams[1].name;
         locationText.text = match.groundName;

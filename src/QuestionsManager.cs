@@ -672,7 +672,7 @@ public class QuestionsManager : MonoBehaviour
         {
             gameplayHeader.TurnCardOff(false);
             gameplayHeader.UpdateTeamName(currentMatch.teams[0].name, currentMatch.teams[1].name);
-            gameplayHeader.UpdateTeamURL(LiveDB.instance.GetFlag(currentMatch.teams[0].teamID),
+            gameplayHeader.UpdateTeamFlags(LiveDB.instance.GetFlag(currentMatch.teams[0].teamID),
                                             LiveDB.instance.GetFlag(currentMatch.teams[1].teamID));
             gameplayHeader.dateTimeText.text = currentMatch.date;
             if (currentMatch.teams[0].wickets != null)
