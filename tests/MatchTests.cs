@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 6 to 10 and 13: the match list, a match's screen, predictions, back, prizes.</summary>
+/// <summary>The match list, a match's screen, predictions, back, prizes.</summary>
 public class MatchTests
 {
     [Fact]

@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-/// <summary>Jobs 11 and 12: the questions and a pushed question.</summary>
+/// <summary>The questions and a pushed question.</summary>
 public class QuestionTests
 {
     static string Now(int secondsAgo = 0) => (DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - secondsAgo * 1000L).ToString();

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 14, and the rules the jobs rest on.</summary>
+/// <summary>The links, the how-to-play pages and the viewport, and the rules that match play rests on.</summary>
 public class RuleTests
 {
     [Fact]

@@ -3,7 +3,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 1 to 5: version check, device sign-in, email login, register, forgot password.</summary>
+/// <summary>Version check, device sign-in, email login, register, forgot password.</summary>
 public class StartTests
 {
     [Fact]
