@@ -423,30 +423,30 @@ public class LiveDB : MonoBehaviour
         }
         // match_overs is read as a JSON string and then parsed, so it must be a quoted number.
         match.totalOvers = int.Parse(JsonConvert.DeserializeObject<string>(matchSnapshot.Child("match_overs").GetRawJsonValue()));
-        Team team_1 = new Team(), team_2 = new Team();
-        team_1.name = JsonConvert.DeserializeObject<string>(matchSnapshot.Child("teams/a/name").GetRawJsonValue());
-        team_2.name = JsonConvert.DeserializeObject<string>(matchSnapshot.Child("teams/b/name").GetRawJsonValue());
-        team_1.teamID = JsonConvert.DeserializeObject<string>(matchSnapshot.Child("teams/a/key").GetRawJsonValue());
-        team_2.teamID = JsonConvert.DeserializeObject<string>(matchSnapshot.Child("teams/b/key").GetRawJsonValue());
+        Team team1 = new Team(), team2 = new Team();
+        team1.name = JsonConvert.DeserializeObject<string>(matchSnapshot.Child("teams/a/name").GetRawJsonValue());
+        team2.name = JsonConvert.DeserializeObject<string>(matchSnapshot.Child("teams/b/name").GetRawJsonValue());
+        team1.teamID = JsonConvert.DeserializeObject<string>(matchSnapshot.Child("teams/a/key").GetRawJsonValue());
+        team2.teamID = JsonConvert.DeserializeObject<string>(matchSnapshot.Child("teams/b/key").GetRawJsonValue());
         // Only first-innings scores (a_1 and b_1) are read. With no innings node, both teams show
         // 0 overs, 0 runs and 0 wickets.
         if (matchSnapshot.HasChild("innings"))
         {
-            team_1.overs = JsonConvert.DeserializeObject<string>(matchSnapshot.Child("innings/a_1/overs").GetRawJsonValue());
-            team_1.runs = JsonConvert.DeserializeObject<string>(matchSnapshot.Child("innings/a_1/runs").GetRawJsonValue());
-            team_1.wickets = JsonConvert.DeserializeObject<string>(matchSnapshot.Child("innings/a_1/wickets").GetRawJsonValue());
-            team_2.overs = JsonConvert.DeserializeObject<string>(matchSnapshot.Child("innings/b_1/overs").GetRawJsonValue());
-            team_2.runs = JsonConvert.DeserializeObject<string>(matchSnapshot.Child("innings/b_1/runs").GetRawJsonValue());
-            team_2.wickets = JsonConvert.DeserializeObject<string>(matchSnapshot.Child("innings/b_1/wickets").GetRawJsonValue());
+            team1.overs = JsonConvert.DeserializeObject<string>(matchSnapshot.Child("innings/a_1/overs").GetRawJsonValue());
+            team1.runs = JsonConvert.DeserializeObject<string>(matchSnapshot.Child("innings/a_1/runs").GetRawJsonValue());
+            team1.wickets = JsonConvert.DeserializeObject<string>(matchSnapshot.Child("innings/a_1/wickets").GetRawJsonValue());
+            team2.overs = JsonConvert.DeserializeObject<string>(matchSnapshot.Child("innings/b_1/overs").GetRawJsonValue());
+            team2.runs = JsonConvert.DeserializeObject<string>(matchSnapshot.Child("innings/b_1/runs").GetRawJsonValue());
+            team2.wickets = JsonConvert.DeserializeObject<string>(matchSnapshot.Child("innings/b_1/wickets").GetRawJsonValue());
         }
         else
         {
-            team_1.overs = "0";
-            team_1.runs = "0";
-            team_1.wickets = "0";
-            team_2.overs = "0";
-            team_2.runs = "0";
-            team_2.wickets = "0";
+            team1.overs = "0";
+            team1.runs = "0";
+            team1.wickets = "0";
+            team2.overs = "0";
+            team2.runs = "0";
+            team2.wickets = "0";
         }
         match.teams = new List<Team>();
         // teams[0] is the side batting first per batting_order. If the order is missing or
@@ -455,29 +455,29 @@ public class LiveDB : MonoBehaviour
         {
             if (JsonConvert.DeserializeObject<string>(matchSnapshot.Child("batting_order/0/0").GetRawJsonValue()) == "a")
             {
-                match.teams.Add(team_1);
-                match.teams.Add(team_2);
+                match.teams.Add(team1);
+                match.teams.Add(team2);
             }
             else
             {
                 if (JsonConvert.DeserializeObject<string>(matchSnapshot.Child("batting_order/0/0").GetRawJsonValue()) == "b")
                 {
-                    match.teams.Add(team_2);
-                    match.teams.Add(team_1);
+                    match.teams.Add(team2);
+                    match.teams.Add(team1);
                 }
                 else
                 {
                     Debug.Log("Batting order not defined");
-                    match.teams.Add(team_1);
-                    match.teams.Add(team_2);
+                    match.teams.Add(team1);
+                    match.teams.Add(team2);
                 }
             }
         }
         else
         {
             Debug.Log("Batting order not defined");
-            match.teams.Add(team_1);
-            match.teams.Add(team_2);
+            match.teams.Add(team1);
+            match.teams.Add(team2);
         }
 
 
